@@ -1,6 +1,5 @@
 // Plays the game's part: loads the module as the game does, starts a campaign and opens a battle.
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using TaleWorlds.CampaignSystem;
@@ -18,12 +17,12 @@ namespace AutoCrossbowExample
         {
             Module.LoadModule(args.Length > 0 ? args[0] : "Modules/AutoCrossbow");
             Module.StartCampaign();
-            Team playerTeam = new Team(true);
+            Team playerTeam = new Team { IsPlayerTeam = true };
             Agent[] agents =
             {
                 Shooter("player", playerTeam, new Vec3(0, 0, 0), new Vec3(0, 1, 0), "crossbow_a", true),
                 Shooter("ally", playerTeam, new Vec3(2, 0, 0), new Vec3(1, 1, 0), "crossbow_b", true),
-                Shooter("enemy", new Team(false), new Vec3(0, 50, 0), new Vec3(0, -1, 0), "crossbow_a", true),
+                Shooter("enemy", new Team(), new Vec3(0, 50, 0), new Vec3(0, -1, 0), "crossbow_a", true),
                 Shooter("bowman", playerTeam, new Vec3(-2, 0, 0), new Vec3(0, 1, 0), "bow_a", false),
             };
             Mission mission = new Mission(Mission.MissionCombatType.Combat, new Scene()) { MainAgent = agents[0] };
@@ -32,8 +31,7 @@ namespace AutoCrossbowExample
             mission.AddMissionBehaviour(crosshair);
             CampaignEvents.OnMissionStartedEvent.Invoke(mission);
 
-            Stopwatch watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 1000)
+            for (int tick = 0; tick < 50; tick++)
             {
                 mission.Tick(0.02f);
                 Thread.Sleep(20);
@@ -51,8 +49,8 @@ namespace AutoCrossbowExample
         // An agent aiming a loaded weapon, with a stack of the same ammo in another slot.
         private static Agent Shooter(string name, Team team, Vec3 position, Vec3 lookDirection, string weaponId, bool crossbow)
         {
-            ItemObject ammo = crossbow ? new ItemObject("bolt_a", ItemObject.ItemTypeEnum.Bolts, WeaponClass.Bolt) : new ItemObject("arrow_a", ItemObject.ItemTypeEnum.Arrows, WeaponClass.Arrow);
-            ItemObject weapon = crossbow ? new ItemObject(weaponId, ItemObject.ItemTypeEnum.Crossbow, WeaponClass.Crossbow, 90) : new ItemObject(weaponId, ItemObject.ItemTypeEnum.Bow, WeaponClass.Bow, 70);
+            ItemObject ammo = crossbow ? new ItemObject("bolt_a", ItemObject.ItemTypeEnum.Bolts) : new ItemObject("arrow_a", ItemObject.ItemTypeEnum.Arrows);
+            ItemObject weapon = new ItemObject(weaponId, crossbow ? ItemObject.ItemTypeEnum.Crossbow : ItemObject.ItemTypeEnum.Bow, crossbow ? 90 : 70);
             Agent agent = new Agent(name, team, position, lookDirection, new MissionWeapon(weapon, 1) { Ammo = 5, AmmoWeapon = new MissionWeapon(ammo, 1) }, new MissionWeapon(ammo, 20));
             agent.SetCurrentAction(1, Agent.ActionStage.AttackReady, 0.5f);
             return agent;

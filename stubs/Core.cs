@@ -12,12 +12,13 @@ namespace TaleWorlds.Core
         Weapon3,
     }
 
+    // In the order of ItemObject.ItemTypeEnum, which gives an item its class.
     public enum WeaponClass
     {
-        Arrow,
-        Bolt,
         Bow,
         Crossbow,
+        Arrow,
+        Bolt,
     }
 
     [Flags]
@@ -47,11 +48,11 @@ namespace TaleWorlds.Core
             Bolts,
         }
 
-        public ItemObject(string stringId, ItemTypeEnum itemType, WeaponClass weaponClass, int missileSpeed = 0)
+        public ItemObject(string stringId, ItemTypeEnum itemType, int missileSpeed = 0)
         {
             StringId = stringId;
             ItemType = itemType;
-            PrimaryWeapon = new WeaponComponentData { Item = this, WeaponClass = weaponClass, MissileSpeed = missileSpeed };
+            PrimaryWeapon = new WeaponComponentData { Item = this, WeaponClass = (WeaponClass)itemType, MissileSpeed = missileSpeed };
         }
 
         public string StringId { get; }
@@ -66,7 +67,7 @@ namespace TaleWorlds.Core
         public WeaponFlags WeaponFlags { get; }
         public int MissileSpeed { get; set; }
         public int ThrustDamage { get; }
-        public bool IsRangedWeapon => WeaponClass >= WeaponClass.Bow;
+        public bool IsRangedWeapon => WeaponClass <= WeaponClass.Crossbow;
         public bool IsConsumable => !IsRangedWeapon;
     }
 
@@ -97,13 +98,8 @@ namespace TaleWorlds.Core
 
     public class Game
     {
-        public Game(GameType gameType)
-        {
-            GameType = gameType;
-        }
-
         public static Game Current { get; set; }
-        public GameType GameType { get; }
+        public GameType GameType { get; set; }
         public GameStateManager GameStateManager { get; } = new GameStateManager();
     }
 

@@ -20,12 +20,7 @@ namespace TaleWorlds.MountAndBlade
 
     public class Team
     {
-        public Team(bool isPlayerTeam)
-        {
-            IsPlayerTeam = isPlayerTeam;
-        }
-
-        public bool IsPlayerTeam { get; }
+        public bool IsPlayerTeam { get; set; }
     }
 
     public class Monster
@@ -35,24 +30,18 @@ namespace TaleWorlds.MountAndBlade
 
     public class MBAgentVisuals
     {
-        private readonly MatrixFrame _frame;
-        private readonly Skeleton _skeleton;
+        public MatrixFrame Frame;
+        public Skeleton Skeleton;
 
-        public MBAgentVisuals(MatrixFrame frame, Skeleton skeleton)
-        {
-            _frame = frame;
-            _skeleton = skeleton;
-        }
+        public MatrixFrame GetGlobalFrame() => Frame;
 
-        public MatrixFrame GetGlobalFrame() => _frame;
-
-        public Skeleton GetSkeleton() => _skeleton;
+        public Skeleton GetSkeleton() => Skeleton;
     }
 
     public struct MissionWeapon
     {
-        // A struct can't hold itself: the loaded ammo stands in a one-element array.
-        private MissionWeapon[] _ammoWeapon;
+        // A struct can't hold itself: the loaded ammo is kept boxed.
+        private object _ammoWeapon;
 
         public MissionWeapon(ItemObject item, short amount) : this()
         {
@@ -68,8 +57,8 @@ namespace TaleWorlds.MountAndBlade
 
         public MissionWeapon AmmoWeapon
         {
-            get => _ammoWeapon == null ? default(MissionWeapon) : _ammoWeapon[0];
-            set => _ammoWeapon = new[] { value };
+            get => (MissionWeapon?)_ammoWeapon ?? default(MissionWeapon);
+            set => _ammoWeapon = value;
         }
 
         public WeaponData GetWeaponData(bool needBatchedVersion) => new WeaponData();
@@ -114,8 +103,7 @@ namespace TaleWorlds.MountAndBlade
             rotation.Orthonormalize();
             LookDirection = rotation.f;
             // A human skeleton: bone 0 is the pelvis, bone 1 the right hand.
-            AgentVisuals = new MBAgentVisuals(new MatrixFrame(rotation, position),
-                new Skeleton(new MatrixFrame(Mat3.Identity, new Vec3(0f, 0f, 1f)), new MatrixFrame(Mat3.Identity, new Vec3(0.25f, 0.3f, 1.5f))));
+            AgentVisuals = new MBAgentVisuals { Frame = new MatrixFrame(rotation, position), Skeleton = new Skeleton(new MatrixFrame(Mat3.Identity, new Vec3(0f, 0f, 1f)), new MatrixFrame(Mat3.Identity, new Vec3(0.25f, 0.3f, 1.5f))) };
             for (int i = 0; i < weapons.Length; i++)
             {
                 Equipment[(EquipmentIndex)i] = weapons[i];
@@ -319,7 +307,7 @@ namespace TaleWorlds.MountAndBlade
 
         public static void StartCampaign()
         {
-            Game.Current = new Game(new Campaign());
+            Game.Current = new Game { GameType = new Campaign() };
             CampaignGameStarter starter = new CampaignGameStarter();
             foreach (MBSubModuleBase subModule in SubModules)
             {

@@ -3,9 +3,7 @@ using System.Xml.Serialization;
 
 namespace MyTools
 {
-    /// <summary>
-    /// One loader per type: reads a T from Config.xml in the module folder, two levels above the assembly's own.
-    /// </summary>
+    // Reads a T from Config.xml in the module folder, two levels above the assembly's own.
     public class ConfigLoader<T> where T : new()
     {
         public static ConfigLoader<T> Instance { get; } = new ConfigLoader<T>();
@@ -14,8 +12,7 @@ namespace MyTools
 
         private ConfigLoader()
         {
-            string moduleFolder = Path.Combine(Path.GetDirectoryName(typeof(T).Assembly.Location), "..", "..");
-            string path = Path.Combine(moduleFolder, "Config.xml");
+            string path = Path.Combine(Path.GetDirectoryName(typeof(T).Assembly.Location), "..", "..", "Config.xml");
             if (!File.Exists(path))
             {
                 Config = new T();
