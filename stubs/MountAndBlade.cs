@@ -171,7 +171,6 @@ namespace TaleWorlds.MountAndBlade
         public enum MissionCombatType
         {
             Combat,
-            ArenaCombat,
             NoCombat,
         }
 
