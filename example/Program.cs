@@ -51,7 +51,7 @@ namespace AutoCrossbowExample
         {
             ItemObject ammo = crossbow ? new ItemObject("bolt_a", ItemObject.ItemTypeEnum.Bolts) : new ItemObject("arrow_a", ItemObject.ItemTypeEnum.Arrows);
             ItemObject weapon = new ItemObject(weaponId, crossbow ? ItemObject.ItemTypeEnum.Crossbow : ItemObject.ItemTypeEnum.Bow, crossbow ? 90 : 70);
-            Agent agent = new Agent(name, team, position, lookDirection, new MissionWeapon(weapon, 1) { Ammo = 5, AmmoWeapon = new MissionWeapon(ammo, 1) }, new MissionWeapon(ammo, 20));
+            Agent agent = new Agent(name, team, position, lookDirection, new MissionWeapon(weapon, 1) { Ammo = 1, AmmoWeapon = new MissionWeapon(ammo, 1) }, new MissionWeapon(ammo, 20));
             agent.SetCurrentAction(1, Agent.ActionStage.AttackReady, 0.5f);
             return agent;
         }

@@ -136,7 +136,7 @@ namespace AutoCrossbowCore
                 return false;
             }
             MissionWeapon mHandWeapon = agent.Equipment[equipmentIndex];
-            if (mHandWeapon.CurrentUsageItem.Item.ItemType != ItemObject.ItemTypeEnum.Crossbow || (Config.Instance.ConsumeAmmo && mHandWeapon.Ammo <= 1))
+            if (mHandWeapon.CurrentUsageItem.Item.ItemType != ItemObject.ItemTypeEnum.Crossbow || (Config.Instance.ConsumeAmmo && mHandWeapon.Ammo < 1))
             {
                 return false;
             }

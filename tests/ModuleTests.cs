@@ -45,7 +45,7 @@ namespace AutoCrossbowTests
         }
 
         // At (10, 5, 0), facing +x, aiming a weapon loaded with bolt_a, with a stack of bolt_a.
-        private static Agent Shooter(bool crossbow = true, string id = "crossbow_a", bool playerTeam = true, short ammo = 5)
+        private static Agent Shooter(bool crossbow = true, string id = "crossbow_a", bool playerTeam = true, short ammo = 1)
         {
             ItemObject bolt = new ItemObject("bolt_a", ItemObject.ItemTypeEnum.Bolts);
             ItemObject weapon = new ItemObject(id, crossbow ? ItemObject.ItemTypeEnum.Crossbow : ItemObject.ItemTypeEnum.Bow, 80);
@@ -124,12 +124,12 @@ namespace AutoCrossbowTests
         }
 
         [Theory]
-        [InlineData(false, 3, 3)]
-        [InlineData(true, 2, 1)]
-        public void ConsumeAmmoTakesALoadedBoltEachShotAndStopsAtOne(bool consumeAmmo, int bolts, int ammoLeft)
+        [InlineData(false, 3, 1)]
+        [InlineData(true, 1, 0)]
+        public void ConsumeAmmoTakesTheLoadedBoltEachShot(bool consumeAmmo, int bolts, int ammoLeft)
         {
             Settings(consumeAmmo: consumeAmmo);
-            Agent agent = Shooter(ammo: 3);
+            Agent agent = Shooter();
             Assert.Equal(new[] { bolts }, Fired(3, agent));
             Assert.Equal(ammoLeft, agent.Equipment[EquipmentIndex.WeaponItemBeginSlot].Ammo);
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Reflection;
 using TaleWorlds.Core;
 using TaleWorlds.MountAndBlade;
@@ -50,9 +51,9 @@ namespace AutoCrossbowCore.Patch
                         Utils.InvokeMethod<object>(__instance, "TickMission", new object[] { realDt });
                     }
                 }
-                catch
+                catch (Exception e)
                 {
-                    Utils.DisplayMessage($"-- error --");
+                    Utils.DisplayMessage($"-- error -- {e.GetBaseException().Message}");
                 }
             }
             if (_mission.CurrentState == Mission.State.EndingNextFrame)
