@@ -15,9 +15,9 @@ namespace AutoCrossbowCore
             CampaignEvents.OnMissionStartedEvent.AddNonSerializedListener(this, new Action<IMission>(this.FindBattle));
         }
 
-        public void FindBattle(IMission misson)
+        public void FindBattle(IMission mission)
         {
-            if ((misson as Mission).CombatType <= Mission.MissionCombatType.Combat && Mission.Current.Scene != null)
+            if ((mission as Mission).CombatType <= Mission.MissionCombatType.Combat && Mission.Current.Scene != null)
             {
                 Mission.Current.AddMissionBehaviour(new MyMissionLogic());
             }

@@ -170,10 +170,10 @@ namespace AutoCrossbowCore
             MatrixFrame globalFrame = agent.AgentVisuals.GetGlobalFrame();
             MatrixFrame gripPointFrame = globalFrame.TransformToParent(agent.AgentVisuals.GetSkeleton().GetBoneEntitialFrameWithIndex((byte)agent.Monster.MainHandItemBoneIndex));
             Vec3 velocity = agent.LookDirection * mHandWeapon.CurrentUsageItem.MissileSpeed;
-            Mat3 oritation = Mat3.Identity;
-            oritation.f = agent.LookDirection;
-            oritation.Orthonormalize();
-            AddMissile(agent, mHandWeapon, missileTemplateWeapon, gripPointFrame.origin, velocity, oritation);
+            Mat3 orientation = Mat3.Identity;
+            orientation.f = agent.LookDirection;
+            orientation.Orthonormalize();
+            AddMissile(agent, mHandWeapon, missileTemplateWeapon, gripPointFrame.origin, velocity, orientation);
             return true;
         }
     }
