@@ -90,20 +90,20 @@ namespace AutoCrossbowCore
         /// </summary>
         private void AddMissile(Agent shooterAgent, MissionWeapon weapon, MissionWeapon ammoWeapon, Vec3 position, Vec3 velocity, Mat3 orientation)
         {
-            float num = 0f;
+            float damageBonus = 0f;
             ammoWeapon.Amount = 1;
             WeaponData weaponData = ammoWeapon.GetWeaponData(needBatchedVersion: false);
             WeaponStatsData[] weaponStatsData = ammoWeapon.GetWeaponStatsData();
-            Vec3 vec3 = velocity;
-            float missileSpeed = vec3.Normalize();
-            float missileSpeed2 = shooterAgent.Equipment[shooterAgent.GetWieldedItemIndex(Agent.HandIndex.MainHand)].CurrentUsageItem.MissileSpeed;
+            Vec3 direction = velocity;
+            float missileSpeed = direction.Normalize();
+            float baseSpeed = shooterAgent.Equipment[shooterAgent.GetWieldedItemIndex(Agent.HandIndex.MainHand)].CurrentUsageItem.MissileSpeed;
             if (weapon.CurrentUsageItem.WeaponFlags.HasAnyFlag(WeaponFlags.HasString))
             {
-                num = weapon.CurrentUsageItem.ThrustDamage;
+                damageBonus = weapon.CurrentUsageItem.ThrustDamage;
             }
             GameEntity gameEntity = null;
-            object[] param = new object[] { -1, false, shooterAgent, weaponData, weaponStatsData, num,
-                position, vec3, orientation, missileSpeed2, missileSpeed, false, null, true, gameEntity };
+            object[] param = new object[] { -1, false, shooterAgent, weaponData, weaponStatsData, damageBonus,
+                position, direction, orientation, baseSpeed, missileSpeed, false, null, true, gameEntity };
             int missileIndex = Utils.InvokeMethod<int>(Mission, "AddMissileAux", param);
             gameEntity = (GameEntity)param[14];
             Mission.Missile missile = new Mission.Missile(Mission, gameEntity);

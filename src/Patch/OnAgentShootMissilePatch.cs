@@ -22,7 +22,7 @@ namespace AutoCrossbowCore.Patch
                 MyTools.Utils.DisplayMessage($"== OnAgentShootMissile, {shooterAgent.Name} ==");
                 MissionWeapon missileTemplateWeapon;
                 GameEntity entity = null;
-                float num = 0f;
+                float damageBonus = 0f;
                 if (shooterAgent.Equipment[weaponIndex].CurrentUsageItem.IsRangedWeapon && shooterAgent.Equipment[weaponIndex].CurrentUsageItem.IsConsumable)
                 {
                     missileTemplateWeapon = shooterAgent.Equipment[weaponIndex];
@@ -32,24 +32,24 @@ namespace AutoCrossbowCore.Patch
                     missileTemplateWeapon = shooterAgent.Equipment[weaponIndex].AmmoWeapon;
                     if (shooterAgent.Equipment[weaponIndex].CurrentUsageItem.WeaponFlags.HasAnyFlag(WeaponFlags.HasString))
                     {
-                        num = shooterAgent.Equipment[weaponIndex].CurrentUsageItem.ThrustDamage;
+                        damageBonus = shooterAgent.Equipment[weaponIndex].CurrentUsageItem.ThrustDamage;
                     }
                 }
                 missileTemplateWeapon.Amount = 1;
                 WeaponData weaponData = missileTemplateWeapon.GetWeaponData(needBatchedVersion: false);
                 WeaponStatsData[] weaponStatsData = missileTemplateWeapon.GetWeaponStatsData();
-                Vec3 vec = velocity;
-                float missileSpeed = vec.Normalize();
-                bool flag = GameNetwork.IsClient && forcedMissileIndex == -1;
-                float missileSpeed2 = shooterAgent.Equipment[shooterAgent.GetWieldedItemIndex(Agent.HandIndex.MainHand)].CurrentUsageItem.MissileSpeed;
+                Vec3 direction = velocity;
+                float missileSpeed = direction.Normalize();
+                bool isPrediction = GameNetwork.IsClient && forcedMissileIndex == -1;
+                float baseSpeed = shooterAgent.Equipment[shooterAgent.GetWieldedItemIndex(Agent.HandIndex.MainHand)].CurrentUsageItem.MissileSpeed;
 
                 Type t = __instance.GetType();
                 MethodInfo methodInfo = t.GetMethod("AddMissileAux", BindingFlags.Instance | BindingFlags.NonPublic);
-                object[] param = new object[] { forcedMissileIndex, flag, shooterAgent, weaponData, weaponStatsData, num,
-                    position, vec, orientation, missileSpeed2, missileSpeed, hasRigidBody, null, isPrimaryWeaponShot, entity };
+                object[] param = new object[] { forcedMissileIndex, isPrediction, shooterAgent, weaponData, weaponStatsData, damageBonus,
+                    position, direction, orientation, baseSpeed, missileSpeed, hasRigidBody, null, isPrimaryWeaponShot, entity };
                 int missileIndex = (int)(methodInfo.Invoke(__instance, param));
                 entity = (GameEntity)param[14];
-                if (!flag)
+                if (!isPrediction)
                 {
                     Mission.Missile missile = new Mission.Missile(__instance, entity);
                     missile.ShooterAgent = shooterAgent;
@@ -66,7 +66,7 @@ namespace AutoCrossbowCore.Patch
                     rot.f = vec2;
                     rot.Orthonormalize();
                     Mat3 m2 = Mat3.Identity;
-                    m2.f = vec;
+                    m2.f = direction;
                     m2.Orthonormalize();
                 }
                 foreach (MissionBehaviour missionBehaviour in __instance.MissionBehaviours)
