@@ -12,7 +12,7 @@ namespace AutoCrossbowCore
     {
         public override void RegisterEvents()
         {
-            CampaignEvents.OnMissionStartedEvent.AddNonSerializedListener(this, new Action<IMission>(this.FindBattle));
+            CampaignEvents.OnMissionStartedEvent.AddNonSerializedListener(this, FindBattle);
         }
 
         public void FindBattle(IMission mission)
